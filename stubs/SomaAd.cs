@@ -13,7 +13,7 @@ namespace SOMAWP7
         public int Pub;
         public int AdSpaceHeight;
         public int AdSpaceWidth;
-        public string Status = "";
+        public string Status;
         public string AdImageFileName;
         public bool ImageOK;
         public string Uri;
