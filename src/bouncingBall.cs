@@ -175,22 +175,18 @@ namespace SOMA_Sample___XNA___Comm_Layer
                         currentAdImageFileName = somaAd.AdImageFileName;
 
                         // open up our isolated store for the asset file
-                        IsolatedStorageFile isolatedStorageFile = IsolatedStorageFile.GetUserStoreForApplication();
-
-                        IsolatedStorageFileStream isoFileStream = new IsolatedStorageFileStream(somaAd.AdImageFileName, System.IO.FileMode.Open, isolatedStorageFile);
-
-                        textureSomaAd = Texture2D.FromStream(this.GraphicsDevice, isoFileStream);
-
-                        isoFileStream.Close();
-                        isoFileStream.Dispose();
-                        isolatedStorageFile.Dispose();
+                        using (IsolatedStorageFile isolatedStorageFile = IsolatedStorageFile.GetUserStoreForApplication())
+                        using (IsolatedStorageFileStream isoFileStream = new IsolatedStorageFileStream(somaAd.AdImageFileName, System.IO.FileMode.Open, isolatedStorageFile))
+                        {
+                            textureSomaAd = Texture2D.FromStream(this.GraphicsDevice, isoFileStream);
+                        }
                     }
                 }
-                catch (IsolatedStorageException e)
+                catch (Exception e) when (e is IsolatedStorageException || e is InvalidOperationException)
                 {
                     // The error is swallowed, so the banner keeps its last texture, which is the
-                    // bundled sample ad until a download loads. Only IsolatedStorageException is
-                    // caught here.
+                    // bundled sample ad until a download loads. A file that fails to open or an
+                    // image that fails to decode is caught here.
                     string error = e.Message;
                 }
             }

@@ -52,6 +52,16 @@ namespace SOMA_Sample___XNA___Comm_Layer
         }
 
         [Fact]
+        public void CorruptServedAdKeepsTheSampleAd()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "corruptAd.png");
+            File.WriteAllText(path, "not an image");
+            Start(path);
+            Texture2D banner = Field<Texture2D>("textureSomaAd");
+            Assert.Equal(new Point(480, 80), new Point(banner.Width, banner.Height));
+        }
+
+        [Fact]
         public void BannerKeepsTheSampleAdWithoutAnAd()
         {
             Start(null);
