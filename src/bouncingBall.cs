@@ -117,10 +117,8 @@ namespace SOMA_Sample___XNA___Comm_Layer
 
         protected override void Update(GameTime gameTime)
         {
-            GamePadState gamePad = GamePad.GetState(PlayerIndex.One);
-            GamePadButtons buttons = gamePad.Buttons;
             // The phone's Back button exits the game.
-            if (buttons.Back == ButtonState.Pressed)
+            if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)
                 Exit();
 
 
