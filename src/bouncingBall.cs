@@ -185,7 +185,6 @@ namespace SOMA_Sample___XNA___Comm_Layer
                     // The error is swallowed, so the banner keeps its last texture, which is the
                     // bundled sample ad until a download loads. A file that fails to open or an
                     // image that fails to decode is caught here.
-                    string error = e.Message;
                 }
             }
 
