@@ -132,7 +132,7 @@ namespace SOMA_Sample___XNA___Comm_Layer
 
 
                     // The hit box spans X 0 to 480 and Y 720 to 800. It must match the rectangle
-                    // drawn in Draw, which is hardcoded rather than built from these fields.
+                    // drawn in Draw, which is built from these same fields.
                     if ((tapPosition.X >= 0) && (tapPosition.X < somaAdSize.X) &&
                         (tapPosition.Y >= somaAdPosition.Y) && (tapPosition.Y < (somaAdPosition.Y + somaAdSize.Y)))
                     {
@@ -204,7 +204,7 @@ namespace SOMA_Sample___XNA___Comm_Layer
             spriteBatch.Begin();
             // This second batch runs after the ball's batch, so the banner draws over anything
             // beneath it.
-            spriteBatch.Draw(textureSomaAd, new Rectangle(0, 720, 480, 80), Color.White);
+            spriteBatch.Draw(textureSomaAd, new Rectangle((int)somaAdPosition.X, (int)somaAdPosition.Y, (int)somaAdSize.X, (int)somaAdSize.Y), Color.White);
             spriteBatch.End();
             base.Draw(gameTime);
         }
